@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="OPS_SimpleExample_ASP.MvcApplication" Language="C#" %>
