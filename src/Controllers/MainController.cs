@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
+using System.Web.Configuration;
 using System.Security;
 using OPS_SimpleExample_ASP.Models.Http;
 using System.IO;
@@ -21,7 +22,7 @@ namespace OPS_SimpleExample_ASP.Controllers
                                  String deliveryReportURL)
         {
             sendHttpRequest = new SendHttpRequest();
-            sendHttpRequest.SendRequest("http://192.168.113.13:7780/",
+            sendHttpRequest.SendRequest(WebConfigurationManager.AppSettings["PhoneSystemUrl"],
                                         "?Command=SendSms&ApiExtension=" + HttpUtility.UrlEncode(apiExtensionId) +
                                         "&Sender=" + HttpUtility.UrlEncode(sender) +
                                         "&Recipient=" + HttpUtility.UrlEncode(recipient) +
@@ -36,7 +37,7 @@ namespace OPS_SimpleExample_ASP.Controllers
                                  String url, String errorUrl)
         {
             sendHttpRequest = new SendHttpRequest();
-            sendHttpRequest.SendRequest("http://192.168.113.13:7780/",
+            sendHttpRequest.SendRequest(WebConfigurationManager.AppSettings["PhoneSystemUrl"],
                                         "?Command=Call&Dialed=" + HttpUtility.UrlEncode(dialed) +
                                         "&ApiExtension=" + HttpUtility.UrlEncode(apiExtensionId) +
                                         "&CallerId=" + HttpUtility.UrlEncode(callerId) +
