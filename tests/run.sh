@@ -16,10 +16,10 @@ for i in $(seq 120); do curl -sf "$site/" > index.html && break; sleep 1; done
 check "GET / shows both forms" "$(forms < index.html)" "$page"
 
 check "SendSMS answers the page" "$(post SendSMS -d apiExtensionId=100 -d sender=Ann -d recipient=555 --data-urlencode 'message=Hi & bye now' --data-urlencode 'deliveryReportURL=http://127.0.0.1:8080/Main/HandleDeliveryReport?a=1&b=2' | forms)" "$page"
-check "SendSMS reaches the phone system" "$(grep SendSms phone.log)" "Command SendSms; ApiExtension: 100; Sender: Ann; Recipient: 555; Message: Hi & bye now; DeliveryReportURL: http://127.0.0.1:8080/Main/HandleDeliveryReport?a=1&b=2"
+check "SendSMS reaches the phone system" "$(grep '^Command SendSms;' phone.log)" "Command SendSms; ApiExtension: 100; Sender: Ann; Recipient: 555; Message: Hi & bye now; DeliveryReportURL: http://127.0.0.1:8080/Main/HandleDeliveryReport?a=1&b=2"
 
 post MakeCall -d apiExtensionId=101 -d dialed=556 -d callerId=557 --data-urlencode 'callerDisplayName=Ann & Bob' -d url=http://127.0.0.1:8080/Main/OutGoingCallResponse -d errorUrl=http://127.0.0.1:8080/Main/HandleError > /dev/null
-check "MakeCall reaches the phone system" "$(grep Call phone.log | grep -v SendSms)" "Command Call; Dialed: 556; ApiExtension: 101; CallerId: 557; CallerDisplayName: Ann & Bob; Url: http://127.0.0.1:8080/Main/OutGoingCallResponse; ErrorUrl: http://127.0.0.1:8080/Main/HandleError"
+check "MakeCall reaches the phone system" "$(grep '^Command Call;' phone.log)" "Command Call; Dialed: 556; ApiExtension: 101; CallerId: 557; CallerDisplayName: Ann & Bob; Url: http://127.0.0.1:8080/Main/OutGoingCallResponse; ErrorUrl: http://127.0.0.1:8080/Main/HandleError"
 
 check "ReceiveCall greets the caller" "$(post ReceiveCall --data-urlencode 'caller=Ann <1> & Bob')" "$xml"$'Hello Ann &lt;1&gt; &amp; Bob!</Speak></Response>\ntext/xml'
 
@@ -35,7 +35,7 @@ check "HandleDeliveryReport appends the report" "$(cat 'c:\deliveryReport.txt')"
 post HandleError -d code=404 --data-urlencode 'message=Not found' > /dev/null
 check "HandleError appends the error" "$(cat 'c:\callErrors.txt')" "Code:404;Message:Not found"
 
-kill "$(cat phone.pid)"; wait "$(cat phone.pid)" 2>/dev/null; sleep 1
+kill "$(cat phone.pid)"; sleep 1
 check "SendSMS without the phone system still answers the page" "$(post SendSMS -d message=lost | forms)" "$page"
 
 echo "$passed passed, $failed failed"
