@@ -36,7 +36,7 @@ post HandleError -d code=404 --data-urlencode 'message=Not found' > /dev/null
 check "HandleError appends the error" "$(cat 'c:\callErrors.txt')" "Code:404;Message:Not found"
 
 kill "$(cat phone.pid)"; sleep 1
-check "SendSMS without the phone system still answers the page" "$(post SendSMS -d message=lost | forms)" "$page"
+check "SendSMS without the phone system answers an error" "$(curl -s -o /dev/null -w '%{http_code}' "$site/Main/SendSMS" -d message=lost)" 500
 
 echo "$passed passed, $failed failed"
 [ "$failed" == 0 ]

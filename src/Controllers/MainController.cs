@@ -11,6 +11,7 @@ namespace OPS_SimpleExample_ASP.Controllers
     public class MainController : Controller
     {
         SendHttpRequest sendHttpRequest;
+        static readonly object fileLock = new object();
 
         public ActionResult Index()
         {
@@ -92,6 +93,7 @@ namespace OPS_SimpleExample_ASP.Controllers
 
         private void WriteToFile(string filepath, string content)
         {
+            lock (fileLock)
             using (FileStream stream = new FileStream(filepath, FileMode.Append, FileAccess.Write, FileShare.Read))
             {
                 using (StreamWriter writeStream = new StreamWriter(stream))

@@ -23,9 +23,8 @@ namespace OPS_SimpleExample_ASP.Models.Http
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.ContentLength = data.Length;
 
-                Stream newStream = request.GetRequestStream();
-                newStream.Write(data, 0, data.Length);
-                newStream.Close();
+                using (Stream newStream = request.GetRequestStream())
+                    newStream.Write(data, 0, data.Length);
 
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
@@ -35,6 +34,7 @@ namespace OPS_SimpleExample_ASP.Models.Http
             catch (Exception ex)
             {
                 Debug.WriteLine(ex.Message);
+                throw;
             } 
         }
     }
