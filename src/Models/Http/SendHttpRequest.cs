@@ -14,9 +14,7 @@ namespace OPS_SimpleExample_ASP.Models.Http
             try
             {
                 ASCIIEncoding encoding = new ASCIIEncoding();
-                string postData = queryString;
-
-                byte[] data = encoding.GetBytes(postData);
+                byte[] data = encoding.GetBytes(queryString);
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                 request.Method = "POST";
