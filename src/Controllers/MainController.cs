@@ -44,7 +44,7 @@ namespace OPS_SimpleExample_ASP.Controllers
                                         "&CallerId=" + HttpUtility.UrlEncode(callerId) +
                                         "&CallerDisplayName=" + HttpUtility.UrlEncode(callerDisplayName) +
                                         "&Url=" + HttpUtility.UrlEncode(url) +
-                                        "&ErrorUrl=" + HttpUtility.UrlEncode(errorUrl) + "");
+                                        "&ErrorUrl=" + HttpUtility.UrlEncode(errorUrl));
             return View("Index");
         }
 
